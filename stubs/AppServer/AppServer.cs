@@ -63,8 +63,8 @@ namespace AppServer
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Console.WriteLine("ProgramLogin(" + Show(pDataIN.FirstOrDefault()) + ", ***)");
             string login = Convert.ToString(pDataIN.ElementAtOrDefault(0));
+            Console.WriteLine("ProgramLogin(" + Show(login) + ", ***)");
             pDataOUT = new object[] { login };
             pStError = login == "" ? "Falta el usuario" : Convert.ToString(pDataIN.ElementAtOrDefault(1)) == "" ? "Falta la clave" : "";
             if (pStError != "") return 1;
