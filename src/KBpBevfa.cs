@@ -370,11 +370,11 @@ namespace KBpBevfaBD
             }
             catch (TimeoutException e)
             {
-                // A timeout returns 0, which callers such as InicializaServer treat as success,
-                // with the timeout text in p_txtError and 0 in place of the output array.
-                p_data_out = 0;
+                // A timeout returns -1, which callers such as InicializaServer treat as failure,
+                // with the timeout text in p_txtError and an empty output array.
+                p_data_out = new Object[0];
                 p_txtError = e.Message;
-                return 0;
+                return -1;
             }
             catch (Exception e)
             {

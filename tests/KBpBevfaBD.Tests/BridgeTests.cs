@@ -65,6 +65,12 @@ namespace KBpBevfaBD.Tests
             Assert.Equal(0, Login("ana", "secreto", out dataOut, out error));
             Assert.Equal(new object[] { "ana" }, (object[])dataOut);
             Assert.Equal("", error);
+
+            // Under Mono the dropped session's next call times out: a failure, not a login.
+            RestartServer();
+            Assert.NotEqual(0, Login("ana", "secreto", out dataOut, out error));
+            Assert.Empty((object[])dataOut);
+            Assert.NotEqual("", error);
         }
 
         [Fact]
