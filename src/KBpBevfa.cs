@@ -77,8 +77,9 @@ namespace KBpBevfaBD
 
         #region public functions
         /// <summary>
-        /// Retries once after reconnecting on a communication error or timeout. A failure in the
-        /// retry is not caught here and reaches the caller as the raw exception.
+        /// Retries once after reconnecting on a communication error; a timeout is reported with the
+        /// session-expired message, since the server may already have applied the delta. A failure
+        /// in the retry is not caught here and reaches the caller as the raw exception.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -101,9 +102,7 @@ namespace KBpBevfaBD
             }
             catch (TimeoutException e)
             {
-                this.InicializaServer();
-                Object dsSal = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return (dsSal == null ? System.DBNull.Value : dsSal);
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -553,8 +552,9 @@ namespace KBpBevfaBD
         }
 
         /// <summary>
-        /// Retries once after a reconnect on a communication error or timeout, recasting the input;
-        /// the statement may then be sent to the server twice if the first attempt reached it.
+        /// Retries once after a reconnect on a communication error, recasting the input; a timeout
+        /// is reported with the session-expired message, so a statement the server may already
+        /// have run is not sent twice.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -584,12 +584,7 @@ namespace KBpBevfaBD
             }
             catch (TimeoutException e)
             {
-                this.InicializaServer();
-                Object[] p_DataIN = (Object[])pDataIN;
-                Object[] p_DataOUT;
-                int p_IntRes = com.EjecutarSQL(p_DataIN, out p_DataOUT, out pStError);
-                pDataOUT = p_DataOUT;
-                return p_IntRes;
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

@@ -167,18 +167,25 @@ namespace KBpBevfaBD.Tests
             RestartServer();
             GetRecords("select", ref parameters);
 
-            RestartServer();
+            // A timeout (a dropped session under Mono) is reported, not sent again, where the
+            // server may already have written; the caller then connects and logs in again.
             int errorCount;
-            Assert.Equal(DBNull.Value, bridge.AS_ApplyUpdates("clientes", "delta", 0, out errorCount, ref ownerData));
-
-            RestartServer();
             object dataOut;
             string error;
-            Assert.Equal(0, bridge.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
-
-            RestartServer();
-            COMException e = Assert.Throws<COMException>(() => bridge.AS_GetProviderNames());
-            Assert.Contains("El tiempo de inactividad ha sido superado", e.Message);
+            Action[] reportTimeout =
+            {
+                () => bridge.AS_ApplyUpdates("clientes", "delta", 0, out errorCount, ref ownerData),
+                () => bridge.EjecutarSQL(new object[] { "insert" }, out dataOut, out error),
+                () => bridge.AS_GetProviderNames(),
+            };
+            foreach (Action call in reportTimeout)
+            {
+                bridge.Set_Appserver("localhost", port.ToString());
+                Login();
+                RestartServer();
+                COMException e = Assert.Throws<COMException>(call);
+                Assert.Contains("El tiempo de inactividad ha sido superado", e.Message);
+            }
         }
 
         [Fact]
