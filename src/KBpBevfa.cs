@@ -58,13 +58,15 @@ namespace KBpBevfaBD
         }
 
         /// <summary>
-        /// Stores both values so a later reconnect can recreate an equivalent channel, then
-        /// replaces the current channel without closing the old one.
+        /// Stores both values so a later reconnect can recreate an equivalent channel, then aborts
+        /// the current channel and replaces it.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+
+            if (com != null) ((IClientChannel)com).Abort();
 
             com = (new ServiceWrapper<ServiceReference.IKBpBevfaWCF>(valueA, valueB)).Channel;
         }
