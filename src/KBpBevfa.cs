@@ -29,8 +29,8 @@ namespace KBpBevfaBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         /// <summary>
         /// Text used in place of the service message for timeouts and dropped connections in the
@@ -48,7 +48,7 @@ namespace KBpBevfaBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // A nonzero login result means failure; its error text becomes the COMException
             // message.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) != 0)
@@ -61,14 +61,14 @@ namespace KBpBevfaBD
         /// Stores both values so a later reconnect can recreate an equivalent channel, then aborts
         /// the current channel and replaces it.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
 
             if (com != null) ((IClientChannel)com).Abort();
 
-            com = (new ServiceWrapper<ServiceReference.IKBpBevfaWCF>(valueA, valueB)).Channel;
+            com = (new ServiceWrapper<ServiceReference.IKBpBevfaWCF>(host, port)).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
