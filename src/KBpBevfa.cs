@@ -1,5 +1,4 @@
 using System;
-using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using KactusDiscovery;
@@ -416,7 +415,7 @@ namespace KBpBevfaBD
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message); ;
+                throw new COMException(e.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -505,9 +504,7 @@ namespace KBpBevfaBD
             try
             {
                 Object[] p_DataIN = (Object[])pDataIN;
-                int p_IntRes = com.GenerarRMT(p_DataIN);                
-                
-                return p_IntRes;
+                return com.GenerarRMT(p_DataIN);
             }
             catch (FaultException e)
             {
@@ -590,7 +587,7 @@ namespace KBpBevfaBD
             }
             catch (Exception e)
             {
-                throw new COMException(e.GetType().FullName + "  " + e.Message); ;
+                throw new COMException(e.GetType().FullName + "  " + e.Message);
             }
         }
 
